@@ -40,7 +40,7 @@ namespace WebMUD.Web.RealmClient.Pages
         [Inject]
         protected AuthenticationStateProvider AuthenticationStateProvider { get; set; }
 
-        Realm Realm { get; set; }
+        RealmInfo Realm { get; set; }
         CharacterBaseStats CharacterInfo { get; set; }
 
         protected override async Task OnInitializedAsync()
@@ -85,7 +85,7 @@ namespace WebMUD.Web.RealmClient.Pages
 
                 switch (realmEvent.Type)
                 {
-                    case RealmEventType.CharacterInfo:
+                    case RealmEventType.RealmCharacterInfo:
                         {
                             // HANDLE ERROR
                             if (realmEvent.EventData == null)

@@ -42,7 +42,7 @@ public class RealmBase : ComponentBase
 
     protected ElementReference? MainMessageDiv;
 
-    public Realm Realm { get; set; } = null!;
+    public RealmInfo Realm { get; set; } = null!;
 
     [Parameter] 
     public Guid? PlayerCharacterID { get; set; }
