@@ -1,6 +1,5 @@
 using System.Text.Json;
 using WebMUD.Core.Shared;
-using Xunit;
 
 namespace WebMUD.Tests;
 

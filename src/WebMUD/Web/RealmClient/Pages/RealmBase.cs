@@ -149,7 +149,7 @@ public class RealmBase : ComponentBase
 
     public WebMUDList<DisplayEvent> DisplayEvents { get; set; } = new WebMUDList<DisplayEvent>(1000);
 
-    public List<DisplayEvent> CommEvents { get; set; } = new List<DisplayEvent>(100);
+    public WebMUDList<DisplayEvent> CommEvents { get; set; } = new WebMUDList<DisplayEvent>(100);
 
     private bool updateDisplay = false;
 
@@ -1255,10 +1255,10 @@ public class RealmBase : ComponentBase
         if (hubConnection != null && hubConnection.State == HubConnectionState.Disconnected)
         {
             ClientMessage("SendCommandText - Disconnected! Trying to reconnect...");
-            // InitHubConnection builds a new connection, but the Closed, Reconnecting and
-            // RealmEvent handlers are hooked only once in OnInitializedAsync, so they are not
-            // attached to it.
+            // InitHubConnection builds a new connection, so the Closed, Reconnecting and
+            // RealmEvent handlers are hooked on it again.
             await InitHubConnection();
+            HookRealmEvents();
         }
 
         // The connection is copied to a local before the awaited user lookup, so the command goes

@@ -1,0 +1,86 @@
+global using Bunit;
+global using Xunit;
+using System.Net;
+using System.Net.Sockets;
+using Blazored.Modal;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using RealmServer;
+using SignIn;
+
+namespace WebMUD.Tests;
+
+/// <summary>The stand-in server on a loopback port, fresh from its seed.</summary>
+public sealed class StandInServer : IAsyncDisposable
+{
+    private StandInServer(string address, WebApplication app)
+    {
+        Address = address;
+        App = app;
+    }
+
+    public string Address { get; }
+    public WebApplication App { get; }
+    public Game Game => App.Services.GetRequiredService<Game>();
+    public Guid Id(string firstName) => Game.Characters.First(x => x.FirstName == firstName).PlayerCharacterId;
+
+    public static async Task<StandInServer> Start(string? address = null)
+    {
+        if (address == null)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            address = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            listener.Stop();
+        }
+
+        var app = RealmServerApp.Build(["--urls", address]);
+        await app.StartAsync();
+        return new StandInServer(address, app);
+    }
+
+    public async ValueTask DisposeAsync() => await App.DisposeAsync();
+
+    /// <summary>A browser tab: the client's services as Program.cs registers them, against this server.</summary>
+    public BunitContext Tab()
+    {
+        var tab = new BunitContext();
+        tab.JSInterop.Mode = JSRuntimeMode.Loose;
+        tab.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder()
+            .AddInMemoryCollection(new Dictionary<string, string?> { ["SignIn:UserId"] = Guid.NewGuid().ToString() }).Build());
+        tab.Services.AddScoped(_ => new HttpClient { BaseAddress = new Uri(Address + "/") });
+        tab.Services.AddBlazoredModal();
+        tab.Services.AddAuthorizationCore();
+        tab.Services.AddScoped<AuthenticationStateProvider, SignInStandIn>();
+        return tab;
+    }
+}
+
+public static class TabExtensions
+{
+    /// <summary>Renders a page inside the modal host, as App.razor does.</summary>
+    public static IRenderedComponent<CascadingBlazoredModal> Open<TPage>(this BunitContext tab, Action<ComponentParameterCollectionBuilder<TPage>>? parameters = null)
+        where TPage : IComponent
+        => tab.Render<CascadingBlazoredModal>(p => p.AddChildContent<TPage>(parameters ?? (_ => { })));
+
+    public static string Url(this BunitContext tab) => tab.Services.GetRequiredService<NavigationManager>().Uri;
+
+    public static void Command(this IRenderedComponent<CascadingBlazoredModal> page, string command)
+    {
+        page.Find("#txtCommand").Input(command);
+        page.Find("#txtCommand").KeyUp(key: "Enter");
+    }
+
+    /// <summary>Clicks once the element is in the settled render tree.</summary>
+    public static void Click(this IRenderedComponent<CascadingBlazoredModal> page, string selector)
+        => page.WaitForAssertion(() => page.Find(selector).Click(), TimeSpan.FromSeconds(10));
+
+    public static void GoesTo(this IRenderedComponent<CascadingBlazoredModal> page, BunitContext tab, string path)
+        => page.WaitForAssertion(() => Assert.EndsWith(path, tab.Url()), TimeSpan.FromSeconds(10));
+
+    public static void Sees(this IRenderedComponent<CascadingBlazoredModal> page, string selector, string text)
+        => page.WaitForAssertion(() => Xunit.Assert.Contains(text, page.Find(selector).TextContent), TimeSpan.FromSeconds(10));
+}
