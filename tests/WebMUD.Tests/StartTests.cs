@@ -34,7 +34,7 @@ public class StartTests
         page.Sees(".realm-status", "Level 2 Elf Mystic");
         var status = page.Find(".realm-status").TextContent;
         Assert.Contains("Kai (KAI)", status);
-        Assert.Contains("Willpower55", status.Replace(" ", "").Replace("\n", ""));
+        Assert.Contains("Willpower55", status);
         page.Sees("#divMainMessages", "Town Square");
 
         var aldric = tab.Open<Realm>(p => p.Add(x => x.PlayerCharacterID, server.Id("Aldric")));

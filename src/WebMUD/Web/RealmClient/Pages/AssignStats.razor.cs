@@ -170,6 +170,7 @@ namespace WebMUD.Web.RealmClient.Pages
                 if (result.Confirmed)
                 {
                     var trainedStats = (CharacterBaseStats)result.Data;
+                    await TrainStatsSubmit(trainedStats.Strength, trainedStats.Intellect, trainedStats.Willpower, trainedStats.Agility, trainedStats.Health, trainedStats.Charm);
                 }
             }
         }
@@ -177,6 +178,13 @@ namespace WebMUD.Web.RealmClient.Pages
         // Submit after completing training stats
         public async Task TrainStatsSubmit(int strength, int intellect, int willpower, int agility, int health, int charm)
         {
+            await hubConnection.InvokeAsync("PlayerCommand", new PlayerCommandRequest
+            {
+                PlayerCharacterID = PlayerCharacterID,
+                RealmID = Realm.RealmId,
+                UserID = await GetUserID(),
+                Command = $"trainstats {strength} {intellect} {willpower} {agility} {health} {charm}"
+            });
         }
         #endregion
     }
