@@ -20,9 +20,9 @@ public class CharacterPointsTests
         page.Sees("#createMessage", "Please enter a first name.");
         Assert.Equal(3, server.Game.Characters.Count);
 
-        page.Find("#txtFirstName").Change("Brena");
-        page.Find("#selRace").Change("3");
-        page.Find("#selClass").Change("2");
+        page.Change("#txtFirstName", "Brena");
+        page.Change("#selRace", "3");
+        page.Change("#selClass", "2");
         page.Click("#btnCreateCharacter");
 
         page.WaitForAssertion(() => Assert.Equal(4, server.Game.Characters.Count));
@@ -41,7 +41,7 @@ public class CharacterPointsTests
 
         page.Sees(".blazored-modal", "Train Stats - Thorn (Ashlands)");
         for (var i = 0; i < 5; i++)
-            page.FindAll(".btn-raise")[0].Click();
+            page.Click(".btn-raise", 0);
         page.Click("#btnTrainOk");
 
         page.WaitForAssertion(() => Assert.Equal((45, 25), (thorn.Strength, thorn.CPs)), TimeSpan.FromSeconds(10));
@@ -58,8 +58,8 @@ public class CharacterPointsTests
 
         page.Command("train stats");
         page.Sees(".blazored-modal", "Train Stats - Aldric (Ashlands)");
-        page.FindAll(".btn-raise")[3].Click();
-        page.FindAll(".btn-raise")[3].Click();
+        page.Click(".btn-raise", 3);
+        page.Click(".btn-raise", 3);
         page.Click("#btnTrainOk");
 
         page.Sees(".realm-status", "Agility52");
@@ -78,14 +78,14 @@ public class CharacterPointsTests
         await host.InvokeAsync(() => dialog = tab.Services.GetRequiredService<IModalService>()
             .Show<TrainStats>("Train", new ModalParameters().Add("AllowCancel", false).Add("CharacterInfo", opening)));
 
-        host.FindAll(".btn-lower")[0].Click();
+        host.Click(".btn-lower", 0);
         Assert.Equal("40", host.FindAll(".stat-value")[0].TextContent);
         for (var i = 0; i < 3; i++)
-            host.FindAll(".btn-raise")[1].Click();
-        host.FindAll(".btn-lower")[1].Click();
-        host.FindAll(".btn-raise")[5].Click();
+            host.Click(".btn-raise", 1);
+        host.Click(".btn-lower", 1);
+        host.Click(".btn-raise", 5);
         Assert.Equal("0", host.Find("#cpsLeft").TextContent);
-        Assert.Empty(host.FindAll("button:contains('Cancel')"));
+        Assert.Empty(host.FindAll(".btn-group button:contains('Cancel')"));
         host.Find("#btnTrainOk").Click();
 
         var result = await dialog.Result;

@@ -94,6 +94,7 @@ public class GameScreenTests
     {
         var server = await StandInServer.Start();
         var aldric = Enter(server, "Aldric");
+        aldric.Sees("#divComms", "Anyone up for the forest?");
         await server.DisposeAsync();
         aldric.Sees("#divMainMessages", "Connection Closed");
 

@@ -70,13 +70,22 @@ public static class TabExtensions
 
     public static void Command(this IRenderedComponent<CascadingBlazoredModal> page, string command)
     {
-        page.Find("#txtCommand").Input(command);
-        page.Find("#txtCommand").KeyUp(key: "Enter");
+        page.On("#txtCommand", x => x.Input(command));
+        page.On("#txtCommand", x => x.KeyUp(key: "Enter"));
     }
 
-    /// <summary>Clicks once the element is in the settled render tree.</summary>
-    public static void Click(this IRenderedComponent<CascadingBlazoredModal> page, string selector)
-        => page.WaitForAssertion(() => page.Find(selector).Click(), TimeSpan.FromSeconds(10));
+    /// <summary>
+    /// Acts on the element once it is there, inside the renderer's dispatcher so that no timer's
+    /// render can come between finding it and firing its handler.
+    /// </summary>
+    public static void On(this IRenderedComponent<CascadingBlazoredModal> page, string selector, Action<AngleSharp.Dom.IElement> action, int index = 0)
+        => page.WaitForAssertion(() => page.InvokeAsync(() => action(page.FindAll(selector)[index])).GetAwaiter().GetResult(), TimeSpan.FromSeconds(10));
+
+    public static void Click(this IRenderedComponent<CascadingBlazoredModal> page, string selector, int index = 0)
+        => page.On(selector, x => x.Click(), index);
+
+    public static void Change(this IRenderedComponent<CascadingBlazoredModal> page, string selector, object value, int index = 0)
+        => page.On(selector, x => x.Change(value), index);
 
     public static void GoesTo(this IRenderedComponent<CascadingBlazoredModal> page, BunitContext tab, string path)
         => page.WaitForAssertion(() => Assert.EndsWith(path, tab.Url()), TimeSpan.FromSeconds(10));
