@@ -1,22 +1,12 @@
-using WebMUD.Web.RealmClient.Pages;
-
 namespace WebMUD.Tests;
 
 public class AITests
 {
-    private static async Task<(StandInServer Server, IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> Page)> Enter()
-    {
-        var server = await StandInServer.Start();
-        var page = server.Tab().Open<Realm>(p => p.Add(x => x.PlayerCharacterID, server.Id("Aldric")));
-        page.Sees("#divMainMessages", "Town Square");
-        return (server, page);
-    }
-
     [Fact]
     public async Task EachToggleTurnsOnAndOffAndShowsItsState()
     {
-        var (server, page) = await Enter();
-        await using var _ = server;
+        await using var server = await StandInServer.Start();
+        var page = server.Enter("Aldric");
 
         foreach (var (button, label) in new[] { ("#btnAIStatus", "AI"), ("#btnAICombat", "Combat"), ("#btnAIHealRest", "Heal/Rest"), ("#btnAIBless", "Bless"), ("#btnAICash", "Cash"), ("#btnAISneak", "Sneak"), ("#btnAIHide", "Hide") })
         {
@@ -34,8 +24,8 @@ public class AITests
     [Fact]
     public async Task WalkToAPickedOrTypedRoomSetsWalkingAndAnUnknownRoomIsRefused()
     {
-        var (server, page) = await Enter();
-        await using var _ = server;
+        await using var server = await StandInServer.Start();
+        var page = server.Enter("Aldric");
 
         page.Click("#btnWalkTo");
         page.Change(".blazored-modal select", "2");
@@ -61,8 +51,8 @@ public class AITests
     [Fact]
     public async Task LoopSetsLoopingAndStopSetsIdle()
     {
-        var (server, page) = await Enter();
-        await using var _ = server;
+        await using var server = await StandInServer.Start();
+        var page = server.Enter("Aldric");
 
         page.Click("#btnLoop");
         page.Change(".blazored-modal select", server.Game.Loops[1].LoopID.ToString());
@@ -77,8 +67,8 @@ public class AITests
     [Fact]
     public async Task AISettingsListsTheSpellsSavesEveryTabAndReopensWithTheSavedValues()
     {
-        var (server, page) = await Enter();
-        await using var _ = server;
+        await using var server = await StandInServer.Start();
+        var page = server.Enter("Aldric");
         var spell = server.Game.Spells.ToDictionary(x => x.ShortName, x => x.SpellID.ToString());
 
         page.Click("#btnAISettings");

@@ -53,8 +53,7 @@ public class CharacterPointsTests
     public async Task TrainStatsInTheRealmOpensTheDialogAndOkUpdatesTheStatusPanel()
     {
         await using var server = await StandInServer.Start();
-        var page = server.Tab().Open<Realm>(p => p.Add(x => x.PlayerCharacterID, server.Id("Aldric")));
-        page.Sees("#divMainMessages", "Town Square");
+        var page = server.Enter("Aldric");
 
         page.Command("train stats");
         page.Sees(".blazored-modal", "Train Stats - Aldric (Ashlands)");

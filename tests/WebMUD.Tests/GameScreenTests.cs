@@ -7,19 +7,12 @@ namespace WebMUD.Tests;
 
 public class GameScreenTests
 {
-    private static IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> Enter(StandInServer server, string firstName)
-    {
-        var page = server.Tab().Open<Realm>(p => p.Add(x => x.PlayerCharacterID, server.Id(firstName)));
-        page.Sees("#divMainMessages", "Town Square");
-        return page;
-    }
-
     [Fact]
     public async Task TypedCommandsShowTheirEchoAndReplyAndOthersSeeMovement()
     {
         await using var server = await StandInServer.Start();
-        var aldric = Enter(server, "Aldric");
-        var mira = Enter(server, "Mira");
+        var aldric = server.Enter("Aldric");
+        var mira = server.Enter("Mira");
 
         aldric.Command("look");
         aldric.Sees("#divMainMessages", "look");
@@ -38,8 +31,8 @@ public class GameScreenTests
     public async Task SayAndGossipReachTheCommsOfBothPlayers()
     {
         await using var server = await StandInServer.Start();
-        var aldric = Enter(server, "Aldric");
-        var mira = Enter(server, "Mira");
+        var aldric = server.Enter("Aldric");
+        var mira = server.Enter("Mira");
 
         aldric.Command("say well met");
         mira.Command("gossip hello realm");
@@ -54,7 +47,7 @@ public class GameScreenTests
     public async Task PromptAndRestUpdateTheStatusPanel()
     {
         await using var server = await StandInServer.Start();
-        var aldric = Enter(server, "Aldric");
+        var aldric = server.Enter("Aldric");
         aldric.Sees(".realm-status", "30 / 43");
 
         aldric.Command("cast mhea");
@@ -71,7 +64,7 @@ public class GameScreenTests
     public async Task AKillMovesTheExpMeterAndAccuracyAndResetZeroesTheMeter()
     {
         await using var server = await StandInServer.Start();
-        var aldric = Enter(server, "Aldric");
+        var aldric = server.Enter("Aldric");
 
         aldric.Command("attack rat");
         aldric.Sees("#divMainMessages", "You hit giant rat for 9 damage!");
@@ -84,7 +77,7 @@ public class GameScreenTests
         aldric.Click("#btnResetTimer");
         aldric.Sees("#expGained", "0");
 
-        var mira = Enter(server, "Mira");
+        var mira = server.Enter("Mira");
         mira.Sees(".realm-status", "Mystic");
         Assert.Empty(mira.FindAll("#accuSpell"));
     }
@@ -93,7 +86,7 @@ public class GameScreenTests
     public async Task ACommandAfterTheServerRestartsReconnectsAndItsReplyShows()
     {
         var server = await StandInServer.Start();
-        var aldric = Enter(server, "Aldric");
+        var aldric = server.Enter("Aldric");
         aldric.Sees("#divComms", "Anyone up for the forest?");
         await server.DisposeAsync();
         aldric.Sees("#divMainMessages", "Connection Closed");

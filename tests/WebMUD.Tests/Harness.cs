@@ -44,6 +44,14 @@ public sealed class StandInServer : IAsyncDisposable
 
     public async ValueTask DisposeAsync() => await App.DisposeAsync();
 
+    /// <summary>A new tab on the game screen of the character, once it shows the first room.</summary>
+    public IRenderedComponent<CascadingBlazoredModal> Enter(string firstName)
+    {
+        var page = Tab().Open<WebMUD.Web.RealmClient.Pages.Realm>(p => p.Add(x => x.PlayerCharacterID, Id(firstName)));
+        page.Sees("#divMainMessages", "Town Square");
+        return page;
+    }
+
     /// <summary>A browser tab: the client's services as Program.cs registers them, against this server.</summary>
     public BunitContext Tab()
     {
