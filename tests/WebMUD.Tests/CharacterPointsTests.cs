@@ -45,6 +45,8 @@ public class CharacterPointsTests
         page.Click("#btnTrainOk");
 
         page.WaitForAssertion(() => Assert.Equal((45, 25), (thorn.Strength, thorn.CPs)), TimeSpan.FromSeconds(10));
+        await tab.DisposeComponentsAsync();
+        await server.Left(thorn.PlayerCharacterId);
         var realm = tab.Open<Realm>(p => p.Add(x => x.PlayerCharacterID, thorn.PlayerCharacterId));
         realm.Sees(".realm-status", "Strength45");
     }
@@ -57,6 +59,8 @@ public class CharacterPointsTests
 
         page.Command("train stats");
         page.Sees(".blazored-modal", "Train Stats - Aldric (Ashlands)");
+        server.Enter("Mira").Command("gossip Training, Aldric?");
+        page.Sees("#divComms", "Training, Aldric?");
         page.Click(".btn-raise", 3);
         page.Click(".btn-raise", 3);
         page.Click("#btnTrainOk");

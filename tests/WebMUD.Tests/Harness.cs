@@ -44,6 +44,14 @@ public sealed class StandInServer : IAsyncDisposable
 
     public async ValueTask DisposeAsync() => await App.DisposeAsync();
 
+    /// <summary>Waits until the character's connection is gone, as when its page was left.</summary>
+    public async Task Left(Guid playerCharacterID)
+    {
+        for (var i = 0; i < 50 && Game.Connections.ContainsKey(playerCharacterID); i++)
+            await Task.Delay(100);
+        Assert.False(Game.Connections.ContainsKey(playerCharacterID));
+    }
+
     /// <summary>A new tab on the game screen of the character, once it shows the first room.</summary>
     public IRenderedComponent<CascadingBlazoredModal> Enter(string firstName)
     {

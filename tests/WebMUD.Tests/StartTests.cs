@@ -43,5 +43,7 @@ public class StartTests
 
         aldric.Click("#btnDisconnect");
         aldric.GoesTo(tab, "/characters");
+        await tab.DisposeComponentsAsync();
+        await server.Left(server.Id("Mira"));
     }
 }

@@ -15,7 +15,7 @@ using WebMUD.Web.RealmClient.Components;
 namespace WebMUD.Web.RealmClient.Pages
 {
     [Route("/assignstats/{PlayerCharacterID:guid}")]
-    public class AssignStats : ComponentBase
+    public class AssignStats : ComponentBase, IAsyncDisposable
     {
         private HubConnection hubConnection = null;
 
@@ -74,6 +74,14 @@ namespace WebMUD.Web.RealmClient.Pages
                 .Build();
 
             await hubConnection.StartAsync();
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            if (hubConnection != null)
+            {
+                await hubConnection.DisposeAsync();
+            }
         }
 
         protected void HookEvents()

@@ -16,7 +16,7 @@ using Blazored.Modal.Services;
 
 namespace WebMUD.Web.RealmClient.Pages;
 
-public class RealmBase : ComponentBase
+public class RealmBase : ComponentBase, IAsyncDisposable
 {
     [Inject]
     protected HttpClient Http { get; set; } = null!;
@@ -207,6 +207,17 @@ public class RealmBase : ComponentBase
         }
 
         await base.OnAfterRenderAsync(firstRender);
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        SecondTimer?.Dispose();
+        DisplayTimer?.Dispose();
+        ClearOldEventsTimer?.Dispose();
+        if (hubConnection != null)
+        {
+            await hubConnection.DisposeAsync();
+        }
     }
 
     protected async Task InitHubConnection()
@@ -454,9 +465,10 @@ public class RealmBase : ComponentBase
                         Charm = trainStatsEvent.Charm;
                         CPs = trainStatsEvent.CPs;
 
-                        // A successful train reopens the stats dialog with the new values;
-                        // waitTilSave is passed but not used by ShowTrainStats.
-                        await ShowTrainStats(waitTilSave: false);
+                        // A successful train reopens the stats dialog with the new values. It is not
+                        // awaited, so events keep arriving while it is open and its submit is not
+                        // sent from inside this handler; waitTilSave is not used by ShowTrainStats.
+                        _ = ShowTrainStats(waitTilSave: false);
                     }
 
                     break;
@@ -850,9 +862,8 @@ public class RealmBase : ComponentBase
         // message list bounded apart from the 1000-capacity list itself.
         var removed = DisplayEvents.RemoveItemsFromList(100, x => x.EventDateTime < cutOffDate);
 
-        // This overwrites rather than ORs the flag, so a pending render request from elsewhere can
-        // be cleared when nothing was removed.
-        updateDisplay = (removed > 0);
+        // ORs the flag, so a pending render request from elsewhere is kept when nothing was removed.
+        updateDisplay |= (removed > 0);
 
         await Task.CompletedTask;
     }
