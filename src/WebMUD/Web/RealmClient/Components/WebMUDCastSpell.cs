@@ -48,7 +48,7 @@ namespace WebMUD.Web.RealmClient.Components
                     __builder.AddMarkupContent(6, "<br>");
                     // When PotentialTargets is empty, only the header line is shown. Each
                     // candidate gets its own "-- name" line, in list order.
-                    foreach (Core.Shared.ActionFigureInfo item in InvokeSpell.PotentialTargets)
+                    foreach (var item in InvokeSpell.PotentialTargets)
                     {
                         __builder.OpenElement(7, "span");
                         __builder.AddAttribute(8, "class", "text-orange");
@@ -129,89 +129,49 @@ namespace WebMUD.Web.RealmClient.Components
                     {
                         // Red marks a cast made in combat by an evil character, and aqua is used
                         // otherwise. The same rule applies in all four message-set branches.
-                        string color4 = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
+                        string color = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
                         // Each of the three message parts is skipped when it is null, empty or
                         // whitespace. The parts are always emitted in the order start, cast,
                         // description. The null-conditional also covers missing message data.
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.StartMessage))
                         {
                             __builder.OpenElement(45, "span");
-                            __builder.AddAttribute(46, "style", $"color: {color4}");
-                            RenderTreeBuilder builder = __builder;
-                            int sequence = 47;
-                            CastedSpellMessageData messageData = InvokeSpell.CastedSpellMessageData;
-                            string startContent;
-                            if (messageData == null)
-                            {
-                                startContent = null;
-                            }
-                            else
-                            {
-                                // Only "%s" is substituted in the start message for this result.
-                                // Tokens such as "{spellname}" stay literal here.
-                                string startMessage = messageData.StartMessage;
-                                string targetToken = "%s";
-                                Guid targetId = InvokeSpell.CastTarget.ID;
-                                Guid? playerCharacterId = RealmPage.PlayerCharacterID;
-                                // The target is compared with the local player, not with the
-                                // caster, so "%s" becomes "yourself" only on the player's own
-                                // screen. If PlayerCharacterID is null, the lifted comparison is
-                                // false and the target's name is used. With target ID = player ID
-                                // the text "You shield %s" reads "You shield yourself". For anyone
-                                // else it reads "You shield Bob".
-                                startContent = startMessage.Replace(targetToken, (!(targetId == playerCharacterId.GetValueOrDefault() & playerCharacterId.HasValue)) ? (InvokeSpell.CastTarget?.Name ?? "") : "yourself");
-                            }
-                            builder.AddContent(sequence, startContent);
+                            __builder.AddAttribute(46, "style", $"color: {color}");
+                            // Only "%s" is substituted in the start message for this result.
+                            // Tokens such as "{spellname}" stay literal here.
+                            // The target is compared with the local player, not with the
+                            // caster, so "%s" becomes "yourself" only on the player's own
+                            // screen. If PlayerCharacterID is null, the lifted comparison is
+                            // false and the target's name is used. With target ID = player ID
+                            // the text "You shield %s" reads "You shield yourself". For anyone
+                            // else it reads "You shield Bob".
+                            __builder.AddContent(47, InvokeSpell.CastedSpellMessageData.StartMessage.Replace("%s", InvokeSpell.CastTarget.ID == RealmPage.PlayerCharacterID ? "yourself" : InvokeSpell.CastTarget?.Name ?? ""));
                             __builder.CloseElement();
                             __builder.AddMarkupContent(48, "\r\n            <br>");
                         }
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.CastMessage))
                         {
                             __builder.OpenElement(49, "span");
-                            __builder.AddAttribute(50, "style", $"color: {color4}");
-                            RenderTreeBuilder builder = __builder;
-                            int sequence = 51;
-                            CastedSpellMessageData messageData = InvokeSpell.CastedSpellMessageData;
-                            string castContent;
-                            if (messageData == null)
-                            {
-                                castContent = null;
-                            }
-                            else
-                            {
-                                // The spell name is substituted first, so a "{target}" or "%s"
-                                // produced by a substitution would also be replaced by the later
-                                // steps.
-                                string withSpellName = messageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName);
-                                string targetToken = "{target}";
-                                Guid targetId = InvokeSpell.CastTarget.ID;
-                                Guid casterId = InvokeSpell.Caster.ID;
-                                // Here the target is compared with the caster instead of the local
-                                // player. A self-targeted cast therefore reads "yourself" on every
-                                // client. "{target}" is replaced before "%s", and both use the
-                                // same rule.
-                                string withTarget = withSpellName.Replace(targetToken, (targetId != casterId) ? (InvokeSpell.CastTarget?.Name ?? "") : "yourself");
-                                string shortTargetToken = "%s";
-                                Guid shortTargetId = InvokeSpell.CastTarget.ID;
-                                Guid shortCasterId = InvokeSpell.Caster.ID;
-                                string withShortTarget = withTarget.Replace(shortTargetToken, (shortTargetId != shortCasterId) ? (InvokeSpell.CastTarget?.Name ?? "") : "yourself");
-                                string valueToken = "{value}";
-                                CastedSpellMessageData valueData = InvokeSpell.CastedSpellMessageData;
-                                // Replace with a null new value removes the token. So if there
-                                // were no value data, "{value}" would disappear rather than print.
-                                // Here the data is non-null, so the value's ToString() text is
-                                // inserted. For example, "heals {value}" with Value 12 becomes
-                                // "heals 12".
-                                castContent = withShortTarget.Replace(valueToken, (valueData == null) ? null : valueData.Value.ToString());
-                            }
-                            builder.AddContent(sequence, castContent);
+                            __builder.AddAttribute(50, "style", $"color: {color}");
+                            // The spell name is substituted first, so a "{target}" or "%s"
+                            // produced by a substitution would also be replaced by the later
+                            // steps.
+                            // Here the target is compared with the caster instead of the local
+                            // player. A self-targeted cast therefore reads "yourself" on every
+                            // client. "{target}" is replaced before "%s", and both use the
+                            // same rule.
+                            var targetName = InvokeSpell.CastTarget.ID != InvokeSpell.Caster.ID ? InvokeSpell.CastTarget?.Name ?? "" : "yourself";
+                            // The message data is non-null here, so the value's ToString() text
+                            // is inserted. For example, "heals {value}" with Value 12 becomes
+                            // "heals 12".
+                            __builder.AddContent(51, InvokeSpell.CastedSpellMessageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{target}", targetName).Replace("%s", targetName).Replace("{value}", InvokeSpell.CastedSpellMessageData.Value.ToString()));
                             __builder.CloseElement();
                             __builder.AddMarkupContent(52, "\r\n            <br>");
                         }
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.DescMessage))
                         {
                             __builder.OpenElement(53, "span");
-                            __builder.AddAttribute(54, "style", $"color: {color4}");
+                            __builder.AddAttribute(54, "style", $"color: {color}");
                             __builder.AddContent(55, InvokeSpell.CastedSpellMessageData?.DescMessage);
                             __builder.CloseElement();
                             __builder.AddMarkupContent(56, "\r\n            <br>");
@@ -220,11 +180,11 @@ namespace WebMUD.Web.RealmClient.Components
                     }
                 case SpellResult.SelfCast:
                     {
-                        string color3 = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
+                        string color = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.StartMessage))
                         {
                             __builder.OpenElement(57, "span");
-                            __builder.AddAttribute(58, "style", $"color: {color3}");
+                            __builder.AddAttribute(58, "style", $"color: {color}");
                             // StartMessage is known to be non-blank from the check above, so
                             // Replace is not called on null. Self casts fill in only "{spellname}"
                             // and "{caster}". "{target}" and "%s" stay literal.
@@ -235,31 +195,16 @@ namespace WebMUD.Web.RealmClient.Components
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.CastMessage))
                         {
                             __builder.OpenElement(61, "span");
-                            __builder.AddAttribute(62, "style", $"color: {color3}");
-                            RenderTreeBuilder builder = __builder;
-                            int sequence = 63;
-                            CastedSpellMessageData messageData = InvokeSpell.CastedSpellMessageData;
-                            string castContent;
-                            if (messageData == null)
-                            {
-                                castContent = null;
-                            }
-                            else
-                            {
-                                // Self-cast messages support "{value}" but not the target tokens.
-                                string withNames = messageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{caster}", InvokeSpell.Caster.Name);
-                                string valueToken = "{value}";
-                                CastedSpellMessageData valueData = InvokeSpell.CastedSpellMessageData;
-                                castContent = withNames.Replace(valueToken, (valueData == null) ? null : valueData.Value.ToString());
-                            }
-                            builder.AddContent(sequence, castContent);
+                            __builder.AddAttribute(62, "style", $"color: {color}");
+                            // Self-cast messages support "{value}" but not the target tokens.
+                            __builder.AddContent(63, InvokeSpell.CastedSpellMessageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{caster}", InvokeSpell.Caster.Name).Replace("{value}", InvokeSpell.CastedSpellMessageData.Value.ToString()));
                             __builder.CloseElement();
                             __builder.AddMarkupContent(64, "\r\n            <br>");
                         }
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.DescMessage))
                         {
                             __builder.OpenElement(65, "span");
-                            __builder.AddAttribute(66, "style", $"color: {color3}");
+                            __builder.AddAttribute(66, "style", $"color: {color}");
                             __builder.AddContent(67, InvokeSpell.CastedSpellMessageData?.DescMessage);
                             __builder.CloseElement();
                             __builder.AddMarkupContent(68, "\r\n            <br>");
@@ -268,11 +213,11 @@ namespace WebMUD.Web.RealmClient.Components
                     }
                 case SpellResult.CastedOnOther:
                     {
-                        string color2 = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
+                        string color = InvokeSpell.EvilInCombat ? "#ff5555" : "aqua";
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.StartMessage))
                         {
                             __builder.OpenElement(69, "span");
-                            __builder.AddAttribute(70, "style", $"color: {color2}");
+                            __builder.AddAttribute(70, "style", $"color: {color}");
                             // A missing target turns "{target}" into an empty string rather than
                             // failing.
                             __builder.AddContent(71, InvokeSpell.CastedSpellMessageData?.StartMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{caster}", InvokeSpell.Caster.Name).Replace("{target}", InvokeSpell.CastTarget?.Name ?? ""));
@@ -282,33 +227,18 @@ namespace WebMUD.Web.RealmClient.Components
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.CastMessage))
                         {
                             __builder.OpenElement(73, "span");
-                            __builder.AddAttribute(74, "style", $"color: {color2}");
-                            RenderTreeBuilder builder = __builder;
-                            int sequence = 75;
-                            CastedSpellMessageData messageData = InvokeSpell.CastedSpellMessageData;
-                            string castContent;
-                            if (messageData == null)
-                            {
-                                castContent = null;
-                            }
-                            else
-                            {
-                                // On other-target casts, "%s" always becomes the target's name and
-                                // never "yourself". "{target}" is replaced before "%s".
-                                string withNames = messageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{caster}", InvokeSpell.Caster.Name).Replace("{target}", InvokeSpell.CastTarget?.Name ?? "")
-                                    .Replace("%s", InvokeSpell.CastTarget?.Name ?? "");
-                                string valueToken = "{value}";
-                                CastedSpellMessageData valueData = InvokeSpell.CastedSpellMessageData;
-                                castContent = withNames.Replace(valueToken, (valueData == null) ? null : valueData.Value.ToString());
-                            }
-                            builder.AddContent(sequence, castContent);
+                            __builder.AddAttribute(74, "style", $"color: {color}");
+                            // On other-target casts, "%s" always becomes the target's name and
+                            // never "yourself". "{target}" is replaced before "%s".
+                            __builder.AddContent(75, InvokeSpell.CastedSpellMessageData.CastMessage.Replace("{spellname}", InvokeSpell.Spell.SpellName).Replace("{caster}", InvokeSpell.Caster.Name).Replace("{target}", InvokeSpell.CastTarget?.Name ?? "")
+                                .Replace("%s", InvokeSpell.CastTarget?.Name ?? "").Replace("{value}", InvokeSpell.CastedSpellMessageData.Value.ToString()));
                             __builder.CloseElement();
                             __builder.AddMarkupContent(76, "\r\n            <br>");
                         }
                         if (!string.IsNullOrWhiteSpace(InvokeSpell.CastedSpellMessageData?.DescMessage))
                         {
                             __builder.OpenElement(77, "span");
-                            __builder.AddAttribute(78, "style", $"color: {color2}");
+                            __builder.AddAttribute(78, "style", $"color: {color}");
                             __builder.AddContent(79, InvokeSpell.CastedSpellMessageData?.DescMessage);
                             __builder.CloseElement();
                             __builder.AddMarkupContent(80, "\r\n            <br>");
