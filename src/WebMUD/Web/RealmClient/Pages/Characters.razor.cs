@@ -11,7 +11,7 @@ partial class Characters
 
     private List<PlayerCharacter>? characters;
 
-    protected async System.Threading.Tasks.Task PopulateCharacters()
+    protected async Task PopulateCharacters()
     {
         // Until this completes, characters stays null and the markup shows the loading text; a
         // null response body would throw on ToList.
@@ -19,7 +19,7 @@ partial class Characters
         StateHasChanged();
     }
 
-    protected override async System.Threading.Tasks.Task OnInitializedAsync()
+    protected override async Task OnInitializedAsync()
     {
         await PopulateCharacters();
         await base.OnInitializedAsync();

@@ -610,40 +610,40 @@ public class RealmBase : ComponentBase, IAsyncDisposable
         }); // hubConnection.On<RealmEvent>(...)
     } // HookRealmEvents()
 
-    private void HandleRealmCharacterInfoEvent(RealmCharacterInfoPacket enterRealmEvent)
+    private void HandleRealmCharacterInfoEvent(RealmCharacterInfoPacket characterInfoPacket)
     {
-        Console.WriteLine("HandleEnterRealmEvent");
+        Console.WriteLine("HandleRealmCharacterInfoEvent");
 
-        FirstName = enterRealmEvent.CharacterBaseInfo.FirstName;
-        LastName = enterRealmEvent.CharacterBaseInfo.LastName;
-        Level = enterRealmEvent.CharacterBaseInfo.Level;
-        PlayerRace = enterRealmEvent.CharacterBaseInfo.Race;
-        PlayerClass = enterRealmEvent.CharacterBaseInfo.Class;
-        CPs = enterRealmEvent.CharacterBaseInfo.CPs;
+        FirstName = characterInfoPacket.CharacterBaseInfo.FirstName;
+        LastName = characterInfoPacket.CharacterBaseInfo.LastName;
+        Level = characterInfoPacket.CharacterBaseInfo.Level;
+        PlayerRace = characterInfoPacket.CharacterBaseInfo.Race;
+        PlayerClass = characterInfoPacket.CharacterBaseInfo.Class;
+        CPs = characterInfoPacket.CharacterBaseInfo.CPs;
 
-        RealmName = enterRealmEvent.CharacterBaseInfo.RealmName;
-        CurHP = enterRealmEvent.CharacterBaseInfo.CurHP;
-        MaxHP = enterRealmEvent.CharacterBaseInfo.MaxHP;
-        CurMA = enterRealmEvent.CharacterBaseInfo.CurMA;
-        MaxMA = enterRealmEvent.CharacterBaseInfo.MaxMA;
-        CurExp = enterRealmEvent.CharacterBaseInfo.CurExp;
+        RealmName = characterInfoPacket.CharacterBaseInfo.RealmName;
+        CurHP = characterInfoPacket.CharacterBaseInfo.CurHP;
+        MaxHP = characterInfoPacket.CharacterBaseInfo.MaxHP;
+        CurMA = characterInfoPacket.CharacterBaseInfo.CurMA;
+        MaxMA = characterInfoPacket.CharacterBaseInfo.MaxMA;
+        CurExp = characterInfoPacket.CharacterBaseInfo.CurExp;
         // Remaining exp is derived from the packet's threshold minus current exp, clamped at zero.
-        ExpTilLevel = Math.Max(0, enterRealmEvent.ExpForNextLevel - CurExp);
-        Strength = enterRealmEvent.CharacterBaseInfo.Strength;
-        Intellect = enterRealmEvent.CharacterBaseInfo.Intellect;
-        Willpower = enterRealmEvent.CharacterBaseInfo.Willpower;
-        Agility = enterRealmEvent.CharacterBaseInfo.Agility;
-        Health = enterRealmEvent.CharacterBaseInfo.Health;
-        Charm = enterRealmEvent.CharacterBaseInfo.Charm;
+        ExpTilLevel = Math.Max(0, characterInfoPacket.ExpForNextLevel - CurExp);
+        Strength = characterInfoPacket.CharacterBaseInfo.Strength;
+        Intellect = characterInfoPacket.CharacterBaseInfo.Intellect;
+        Willpower = characterInfoPacket.CharacterBaseInfo.Willpower;
+        Agility = characterInfoPacket.CharacterBaseInfo.Agility;
+        Health = characterInfoPacket.CharacterBaseInfo.Health;
+        Charm = characterInfoPacket.CharacterBaseInfo.Charm;
 
         // The AI being enabled maps to Idle rather than a walking or looping mode.
-        AIStatus = enterRealmEvent.AIEnabled ? AIMode.Idle : AIMode.Off;
-        AICombat = enterRealmEvent.AICombat;
-        AIHealRest = enterRealmEvent.AIHealRest;
-        AIBless = enterRealmEvent.AIBless;
-        AICash = enterRealmEvent.AICollectCash;
-        AISneak = enterRealmEvent.AISneak;
-        AIHide = enterRealmEvent.AIHide;
+        AIStatus = characterInfoPacket.AIEnabled ? AIMode.Idle : AIMode.Off;
+        AICombat = characterInfoPacket.AICombat;
+        AIHealRest = characterInfoPacket.AIHealRest;
+        AIBless = characterInfoPacket.AIBless;
+        AICash = characterInfoPacket.AICollectCash;
+        AISneak = characterInfoPacket.AISneak;
+        AIHide = characterInfoPacket.AIHide;
 
         updateDisplay = true;
     }
@@ -923,8 +923,8 @@ public class RealmBase : ComponentBase, IAsyncDisposable
         // seconds 5, shown as "01:02:05".
         var minutes = (int)Math.Floor(((decimal)TimerSeconds / 60));
         var hours = (int)Math.Floor(((decimal)minutes / 60));
-        minutes = (int)Math.Floor((decimal)minutes % 60);
-        var seconds = (int)Math.Floor((decimal)TimerSeconds % 60);
+        minutes %= 60;
+        var seconds = TimerSeconds % 60;
 
         ElapsedTime = $"{hours:00}:{minutes:00}:{seconds:00}";
 
@@ -996,8 +996,6 @@ public class RealmBase : ComponentBase, IAsyncDisposable
 
     protected async Task OnClickWalkTo(MouseEventArgs e)
     {
-        var walkToRoomID = Guid.Empty;
-
         var parameters = new ModalParameters().Add("Realm",this);
         var walkToDialog = Modal.Show<WalkToLocation>($"AI Walk To Location - {FirstName} ({RealmName})", parameters);
         
@@ -1007,8 +1005,7 @@ public class RealmBase : ComponentBase, IAsyncDisposable
             switch (result.Data)
             {
                 case Guid id:
-                    walkToRoomID = id;
-                    await SendCommandText("aiwalkto " + walkToRoomID);
+                    await SendCommandText("aiwalkto " + id);
                     break;
                 
                 case string textMapIDRoomID:
@@ -1027,19 +1024,16 @@ public class RealmBase : ComponentBase, IAsyncDisposable
 
     protected async Task OnClickLoop(MouseEventArgs e)
     {
-        var loopID = Guid.Empty;
-
         var parameters = new ModalParameters().Add("Realm",this);
-        var walkToDialog = Modal.Show<LoopLocation>($"AI Loop Location - {FirstName} ({RealmName})", parameters);
+        var loopDialog = Modal.Show<LoopLocation>($"AI Loop Location - {FirstName} ({RealmName})", parameters);
             
-        var result = await walkToDialog.Result;
+        var result = await loopDialog.Result;
         if (result.Confirmed)
         {
             switch (result.Data)
             {
                 case Guid id:
-                    loopID = id;
-                    await SendCommandText("aistartloop " + loopID);
+                    await SendCommandText("aistartloop " + id);
                     break;
             }
         }
@@ -1153,7 +1147,7 @@ public class RealmBase : ComponentBase, IAsyncDisposable
         var parameters = new ModalParameters()
             .Add("Realm",this);
 
-        var modal = Modal.Show<Components.AISettings>($"AI Settings - {FirstName} ({RealmName})", parameters);
+        Modal.Show<Components.AISettings>($"AI Settings - {FirstName} ({RealmName})", parameters);
 
         updateDisplay = true;
 
